@@ -282,26 +282,28 @@ public class GameTests
 	}
 
 	[Fact]
-	public void StoppingAtTheStationWinsTheBonusAndRunningPastItCostsThePenalty ()
+	public void RunningPastAStationCostsThePenaltyAndStoppingAtTheNextWinsTheBonus ()
 	{
 		GM gm = World.Race (0.5f);
 		gm.WinLose (2);
 		Assert.False (gm.Panel_WinLose.activeSelf);
 
-		World.DriveToStation (gm);
-		Assert.Equal ("STATION", gm.txtLoseHeader.text);
-		Assert.Equal ("50", gm.txtLoseBonusOrPenaltyValue.text);
-		Assert.Equal (int.Parse (gm.txtLoseIncome.text), PlayerPrefs.GetInt ("playerMoney"));
-		Assert.Equal (1, PlayerPrefs.GetInt ("stationID"));
-		Assert.Equal (PlayerPrefs.GetFloat ("kmTotal").ToString ("F1") + " km", gm.txtLoseTotal.text);
-		Assert.Equal ("+ 2.8 km", gm.txtLoseDistance.text);
-		Assert.Equal (0, Time.timeScale);
-
-		gm = World.Race (0.5f);
 		Assert.True (World.RunUntil (() => gm.Panel_WinLose.activeSelf, 200));
 		Assert.Equal ("STATION MISSED", gm.txtLoseHeader.text);
 		Assert.Equal ("Penalty:", gm.txtLoseBonusOrPenalty.text);
+		int missed = int.Parse (gm.txtLoseIncome.text);
+		Assert.Equal (missed, PlayerPrefs.GetInt ("playerMoney"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("stationID"));
+		Assert.Equal (0, Time.timeScale);
+
+		gm.Continue ();
+		string log = World.Log (() => World.DriveToStation (gm));
+		Assert.Equal ("STATION", gm.txtLoseHeader.text);
+		Assert.Equal ("50", gm.txtLoseBonusOrPenaltyValue.text);
+		Assert.Equal (missed + int.Parse (gm.txtLoseIncome.text), PlayerPrefs.GetInt ("playerMoney"));
+		Assert.Equal (2, PlayerPrefs.GetInt ("stationID"));
+		Assert.Equal (PlayerPrefs.GetFloat ("kmTotal").ToString ("F1") + " km", gm.txtLoseTotal.text);
+		Assert.Contains ("[ads]", log);
 	}
 
 	[Fact]
@@ -315,15 +317,16 @@ public class GameTests
 		Assert.Equal (1, Time.timeScale);
 		Assert.Equal ("60", gm.speedLimitText.text);
 		Assert.Equal (income, gm.txtMoney.text);
+		Assert.Equal ("2.8 km", gm.kilometrage.text);
 		Assert.InRange (gm.goContrl [0].index, 6, 12);
+		int waysToGo = gm.waysToGo;
 
 		// The emergency brake holds the throttle at 0 until the train has stopped.
 		World.Run (0.1f);
 		World.Throttle (gm, 0.5f);
-		string log = World.Log (() => World.DriveToStation (gm));
-		Assert.Equal ("STATION", gm.txtLoseHeader.text);
-		Assert.Equal (2, PlayerPrefs.GetInt ("stationID"));
-		Assert.Contains ("[ads]", log);
+		World.Run (20);
+		Assert.True (gm.waysToGo < waysToGo);
+		Assert.True (Vector3.Distance (gm.go [0].transform.position, gm.ways [gm.goContrl [0].index].position) <= 15);
 	}
 
 	[Fact]
