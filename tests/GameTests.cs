@@ -198,21 +198,21 @@ public class GameTests
 	public void LongerRoutesAreCutIntoFifthsAndSevenths ()
 	{
 		GM gm = World.Race (0);
+		System.Action<int> at = waysToGo => {
+			gm.waysToGo = waysToGo;
+			gm.DoSpeedRegime ();
+		};
 		gm.ways = Enumerable.Range (0, 5).SelectMany (i => Route (gm.ms, i).ways).ToList ();
-		gm.waysToGo = 900;
-		gm.DoSpeedRegime ();
+		at (900);
 		Assert.Equal (40, gm.speedLimit);
-		gm.waysToGo = 800;
-		gm.DoSpeedRegime ();
+		at (800);
 		Assert.Equal ("70", gm.speedLimitText.text);
 		Assert.Equal (40, gm.speedLimit);
 
 		gm.ways = gm.ways.Take (500).ToList ();
-		gm.waysToGo = 450;
-		gm.DoSpeedRegime ();
+		at (450);
 		Assert.Equal (50, gm.speedLimit);
-		gm.waysToGo = 350;
-		gm.DoSpeedRegime ();
+		at (350);
 		Assert.Equal ("70", gm.speedLimitText.text);
 	}
 
