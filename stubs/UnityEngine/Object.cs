@@ -174,7 +174,6 @@ namespace UnityEngine
 			GameObject copy = (GameObject)base.Duplicate ();
 			copy.components = new List<Component> ();
 			copy.keep = false;
-			Engine.objects.Add (copy);
 			return copy;
 		}
 	}
