@@ -148,8 +148,8 @@ public static class Scenes
 			Trigger<SpeedBorder> ("SpeedBorder", route.transform, at (100), at (100)).limit = 70;
 			// The station: a stop border where it begins, the stopping stretch, and its far end.
 			Trigger<SpeedBorder> ("StopBorder", route.transform, at (RouteLength - 11), at (RouteLength - 11)).limit = 0;
-			Trigger<WinGame> ("Station", route.transform, at (RouteLength - 11), at (RouteLength - 4)).routeID = r + 1;
-			Trigger<LoseGame> ("StationEnd", route.transform, at (RouteLength - 4), at (RouteLength - 4)).routeID = r + 1;
+			Trigger<WinGame> ("Station", route.transform, at (RouteLength - 11), at (RouteLength - 6)).routeID = r + 1;
+			Trigger<LoseGame> ("StationEnd", route.transform, at (RouteLength - 5), at (RouteLength - 5)).routeID = r + 1;
 		}
 
 		GameObject controllerM = Hidden (Make ("ControllerM", null));

@@ -77,7 +77,7 @@ public class GM : MonoBehaviour
 				goContrl [i].rotator += Time.deltaTime;
 				// A waypoint counts as reached within 0.1 units (squared distance). Advancing
 				// stops once index is within 5 of the end.
-				if ((go [i].transform.position - ways [goContrl [i].index].position).sqrMagnitude < 0.1 && index < ways.Count - 5) {
+				if ((go [i].transform.position - ways [goContrl [i].index].position).sqrMagnitude < 0.1 && goContrl [i].index < ways.Count - 5) {
 					// Only car 1 drives the mission counters, distance and speed bands.
 					if (i == 1) {
 						if (waysToGo > 1) {

@@ -307,6 +307,21 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ATrainResumedPastTheStationStopsAtTheEndOfItsRoute ()
+	{
+		GM gm = World.Race (0.5f);
+		Assert.True (World.RunUntil (() => gm.Panel_WinLose.activeSelf, 200));
+		string log = World.Log (() => {
+			gm.Pause (1);
+			World.Run (2);
+			gm.Pause (1);
+			World.Run (3);
+		});
+		Assert.DoesNotContain ("Exception", log);
+		Assert.Equal (gm.ways.Count - 5, gm.goContrl [0].index);
+	}
+
+	[Fact]
 	public void ContinueTakesTheNextRouteFromWhereTheTrainStands ()
 	{
 		GM gm = World.Race (0.5f);
