@@ -285,9 +285,7 @@ public class MM : MonoBehaviour
             money = money - 200;
             trainsBought[curr_train] = 1;
             Display();
-            GBNHZshow GHZ;
-            GHZ = FindObjectOfType<GBNHZshow>();
-            GHZ.ShowNow();
+            FindObjectOfType<GBNHZshow>().ShowNow();
             return;
         }
         else
@@ -368,8 +366,7 @@ public class MM : MonoBehaviour
         if(maxmission >= n)
         {
             PlayerPrefs.SetInt("currmission", n);
-            LANRIDORFlurry flurry = FindObjectOfType<LANRIDORFlurry>();
-            flurry.pSetEventStr("PlayGame");
+            FindObjectOfType<LANRIDORFlurry>().pSetEventStr("PlayGame");
             Application.LoadLevel(1);
             Loading.SetActive(true);
         }
@@ -410,8 +407,6 @@ public class MM : MonoBehaviour
     }
     public void ShowAdds()
     {
-        GBNHZshow LANRIDOR;
-        LANRIDOR = FindObjectOfType<GBNHZshow>();
-        LANRIDOR.ShowNow();
+        FindObjectOfType<GBNHZshow>().ShowNow();
     }
 }
