@@ -156,7 +156,7 @@ public class MenuScript : MonoBehaviour
         {
             if (PlayerPrefs.HasKey("train_" + i + "_stats"))
             {
-                playerStats[i] = (TrainStats) PlayerPrefs.GetInt("train_" + i + "_stats");
+                playerStats[i] = PlayerPrefs.GetInt("train_" + i + "_stats");
             }
             else
             {
@@ -208,12 +208,12 @@ public class MenuScript : MonoBehaviour
         switch (playerStats[playerTrainID][3])
         {
             case 0:
-                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation) as GameObject;
+                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation);
                 gm.goContrl[0] = gm.go[0].GetComponent<TrainController>();
 
                 Transform target = gm.go[0].transform.GetChild(0);
 
-                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation) as GameObject;
+                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation);
                 gm.go[1].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[1] = gm.go[1].GetComponent<TrainController>();
                 gm.go[1].GetComponent<TrainController>().aim = target;
@@ -223,12 +223,12 @@ public class MenuScript : MonoBehaviour
                 break;
 
             case 1:
-                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation) as GameObject;
+                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation);
                 gm.goContrl[0] = gm.go[0].GetComponent<TrainController>();
 
                 target = gm.go[0].transform.GetChild(0);
 
-                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation) as GameObject;
+                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation);
                 gm.go[1].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[1] = gm.go[1].GetComponent<TrainController>();
                 gm.go[1].GetComponent<TrainController>().aim = target;
@@ -238,7 +238,7 @@ public class MenuScript : MonoBehaviour
 
                 // Later wagons are placed 12 units behind the car ahead's rear child instead of on
                 // a waypoint.
-                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[2].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[2] = gm.go[2].GetComponent<TrainController>();
                 gm.go[2].GetComponent<TrainController>().aim = target;
@@ -248,12 +248,12 @@ public class MenuScript : MonoBehaviour
                 break;
 
             case 2:
-                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation) as GameObject;
+                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation);
                 gm.goContrl[0] = gm.go[0].GetComponent<TrainController>();
 
                 target = gm.go[0].transform.GetChild(0);
 
-                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation) as GameObject;
+                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation);
                 gm.go[1].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[1] = gm.go[1].GetComponent<TrainController>();
                 gm.go[1].GetComponent<TrainController>().aim = target;
@@ -261,7 +261,7 @@ public class MenuScript : MonoBehaviour
 
                 target = gm.go[1].transform.GetChild(0);
 
-                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[2].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[2] = gm.go[2].GetComponent<TrainController>();
                 gm.go[2].GetComponent<TrainController>().aim = target;
@@ -269,7 +269,7 @@ public class MenuScript : MonoBehaviour
 
                 target = gm.go[2].transform.GetChild(0);
 
-                gm.go[3] = Instantiate(vagon2, target.position - gm.go[2].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[3] = Instantiate(vagon2, target.position - gm.go[2].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[3].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[3] = gm.go[3].GetComponent<TrainController>();
                 gm.go[3].GetComponent<TrainController>().aim = target;
@@ -279,12 +279,12 @@ public class MenuScript : MonoBehaviour
                 break;
 
             case 3:
-                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation) as GameObject;
+                gm.go[0] = Instantiate(locomotion, gm.ways[6].position, gm.ways[0].rotation);
                 gm.goContrl[0] = gm.go[0].GetComponent<TrainController>();
 
                 target = gm.go[0].transform.GetChild(0);
 
-                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation) as GameObject;
+                gm.go[1] = Instantiate(vagon0, gm.ways[5].position, gm.ways[0].rotation);
                 gm.go[1].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[1] = gm.go[1].GetComponent<TrainController>();
                 gm.go[1].GetComponent<TrainController>().aim = target;
@@ -292,7 +292,7 @@ public class MenuScript : MonoBehaviour
 
                 target = gm.go[1].transform.GetChild(0);
 
-                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[2] = Instantiate(vagon1, target.position - gm.go[1].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[2].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[2] = gm.go[2].GetComponent<TrainController>();
                 gm.go[2].GetComponent<TrainController>().aim = target;
@@ -300,7 +300,7 @@ public class MenuScript : MonoBehaviour
 
                 target = gm.go[2].transform.GetChild(0);
 
-                gm.go[3] = Instantiate(vagon2, target.position - gm.go[2].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[3] = Instantiate(vagon2, target.position - gm.go[2].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[3].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[3] = gm.go[3].GetComponent<TrainController>();
                 gm.go[3].GetComponent<TrainController>().aim = target;
@@ -308,7 +308,7 @@ public class MenuScript : MonoBehaviour
 
                 target = gm.go[3].transform.GetChild(0);
 
-                gm.go[4] = Instantiate(vagon3, target.position - gm.go[3].transform.forward * 12, gm.ways[0].rotation) as GameObject;
+                gm.go[4] = Instantiate(vagon3, target.position - gm.go[3].transform.forward * 12, gm.ways[0].rotation);
                 gm.go[4].GetComponent<TrainController>().ChangeMat(playerTrainID);
                 gm.goContrl[4] = gm.go[4].GetComponent<TrainController>();
                 gm.go[4].GetComponent<TrainController>().aim = target;
