@@ -36,7 +36,7 @@ public class MenuScript : MonoBehaviour
     [Header( "=== UI Shop ===")]
     public GameObject rewardButton;
     /// <summary>
-    /// Train ids run 0..4; trainsCosts, baseStats, limitStats and the hard-coded 5 and 4 below all
+    /// Train ids run 0..4; trainsCosts, baseStats, limitStats and the hard-coded 4 below all
     /// depend on this count.
     /// </summary>
     const int trainsTotal = 5;
@@ -143,8 +143,8 @@ public class MenuScript : MonoBehaviour
         gameCanvas.SetActive(false);
         menuCanvas.SetActive(true);
 
-        trainsOwned = new bool[5];
-        for (int i = 0; i < 5; i++)
+        trainsOwned = new bool[trainsTotal];
+        for (int i = 0; i < trainsTotal; i++)
         {
             trainsOwned[i] = PlayerPrefs.GetInt("train_" + i + "_owned", 0) == 1;
         }
@@ -152,7 +152,7 @@ public class MenuScript : MonoBehaviour
         trainsOwned[0] = true;
 
         playerStats = new TrainStats[trainsTotal];
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < trainsTotal; i++)
         {
             if (PlayerPrefs.HasKey("train_" + i + "_stats"))
             {
@@ -387,7 +387,7 @@ public class MenuScript : MonoBehaviour
     public void OnNextTrainClick()
     {
         playerTrainID++;
-        if (playerTrainID == 5)
+        if (playerTrainID == trainsTotal)
             playerTrainID = 4;
 
         RefreshView();
